@@ -201,6 +201,33 @@ namespace TestViewer
 			InitializeStatusBar();
 		}
 
+		private void InitializeStatusBar()
+		{
+			String[] keys = { "stop", "play", "pause", "captureSnapshot", "resetCamera",
+								"particleCount", "windowSize", "currentTime" };
+			String[] captions = { "Stop", "Play", "Pause", "Snapshot", "Reset camera",
+									"Particles: 0", "", "Time: 00:00:00" };
+
+			panel = new Infragistics.Win.UltraWinStatusBar.UltraStatusPanel[keys.Length];
+			for ( int i = 0; i < keys.Length; i++ ) 
+			{
+				panel[i] = new Infragistics.Win.UltraWinStatusBar.UltraStatusPanel();
+				panel[i].Key = keys[i];
+				panel[i].Text = captions[i];
+				panel[i].AutoSize = StatusBarPanelAutoSize.Contents;
+				this.ultraStatusBar1.Panels.Add( panel[i] );
+			}
+			RefreshWindowSize();
+		}
+
+		private void TestViewerControl_Resize(object sender, System.EventArgs e)
+		{
+			if ( panel != null ) 
+			{
+				RefreshWindowSize();
+			}
+		}
+
 		private void TestViewerControl_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			unsafe 
@@ -480,6 +507,18 @@ namespace TestViewer
 			panel[4].ToolTipText = texts.resetCameraTooltip;
 		}
 
+		// Create the player on this window and load the effect into it.
+		public unsafe void InitializePlayer( PlayerParams playerParams )
+		{
+			@params = playerParams;
+			keyboard = MiveBex_Fireworks.PlayerEngine.Wrapper.CreateKeyboard();
+			player = MiveBex_Fireworks.PlayerEngine.Wrapper.CreatePlayer( this.Handle,
+				@params.renderType, @params.particleLibraryFilename );
+			MiveBex_Fireworks.PlayerEngine.Wrapper.LoadEffect( player, @params.effectName, @params.duration,
+				@params.caliber, @params.colorString, @params.randomRotation );
+			this.timer1.Enabled = true;
+		}
+
 		// Play the effect from the beginning.
 		public unsafe void ExecutePlay()
 		{
@@ -500,6 +539,32 @@ namespace TestViewer
 			if ( p != null ) 
 			{
 				MiveBex_Fireworks.PlayerEngine.Wrapper.StopPlay( p );
+			}
+		}
+
+		// Save the view as a bitmap named after the effect in the current folder.
+		public unsafe void ExecuteSnapshot()
+		{
+			MiveBex_Fireworks.PlayerEngine.ShowPlayer* p = player;
+			if ( p != null ) 
+			{
+				Size size = new Size( this.ClientSize.Width, this.ClientSize.Height - ultraStatusBar1.Height );
+				Bitmap bitmap = new Bitmap( size.Width, size.Height );
+				Graphics graphics = Graphics.FromImage( bitmap );
+				graphics.CopyFromScreen( this.PointToScreen( Point.Empty ), Point.Empty, size );
+				graphics.Dispose();
+				bitmap.Save( @params.effectName + ".bmp", System.Drawing.Imaging.ImageFormat.Bmp );
+				bitmap.Dispose();
+			}
+		}
+
+		// Put the camera back where it was placed.
+		public unsafe void ExecuteResetCamera()
+		{
+			MiveBex_Fireworks.PlayerEngine.ShowPlayer* p = player;
+			if ( p != null ) 
+			{
+				MiveBex_Fireworks.PlayerEngine.Wrapper.ResetCamera( p );
 			}
 		}
 
