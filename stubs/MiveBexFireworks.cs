@@ -16,11 +16,13 @@ namespace MiveBex_Fireworks.ParticleEngine
 
 	public static unsafe class Wrapper
 	{
+		// The number of simple particles alive.
 		public static int GetSimpleCount( ParticleManager* man )
 		{
 			return man->simpleCount;
 		}
 
+		// The number of complex particles alive.
 		public static int GetComplexCount( ParticleManager* man )
 		{
 			return man->complexCount;
@@ -50,6 +52,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 
 	public static unsafe class Wrapper
 	{
+		// Create a player for the window, stopped at time 0.
 		public static ShowPlayer* CreatePlayer( IntPtr window, int renderType, string particleLibraryFilename )
 		{
 			ShowPlayer* p = (ShowPlayer*)Marshal.AllocHGlobal( sizeof( ShowPlayer ) );
@@ -60,6 +63,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 			return p;
 		}
 
+		// Load the effect; the stand-in keeps its duration and caliber.
 		public static void LoadEffect( ShowPlayer* p, string effectName, int duration, double caliber,
 			string colorString, bool randomRotation )
 		{
@@ -67,32 +71,38 @@ namespace MiveBex_Fireworks.PlayerEngine
 			p->caliber = caliber;
 		}
 
+		// Set the time and play from it.
 		public static void SetTime( ShowPlayer* p, int timeMS )
 		{
 			p->timeMS = timeMS;
 			ResumePlay( p );
 		}
 
+		// Stop playing.
 		public static void StopPlay( ShowPlayer* p )
 		{
 			p->playState = 2;
 		}
 
+		// Pause at the current time.
 		public static void PausePlay( ShowPlayer* p )
 		{
 			p->playState = 1;
 		}
 
+		// Play on from the current time.
 		public static void ResumePlay( ShowPlayer* p )
 		{
 			p->playState = 3;
 			p->lastTick = Environment.TickCount;
 		}
 
+		// Set the viewport; the stand-in draws nothing.
 		public static void SetViewport( ShowPlayer* p, int viewport )
 		{
 		}
 
+		// Advance the time while playing and set the particle counts for it.
 		public static void Render( ShowPlayer* p )
 		{
 			if ( p->playState == 3 )
@@ -106,6 +116,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 			p->particleManager->complexCount = p->particleManager->simpleCount / 10;
 		}
 
+		// Place the camera.
 		public static void SetCamera( ShowPlayer* p, float x, float y, float z, float rx, float ry, float rz )
 		{
 			p->placedCamera.x = x;
@@ -117,11 +128,13 @@ namespace MiveBex_Fireworks.PlayerEngine
 			p->camera = p->placedCamera;
 		}
 
+		// Put the camera back where it was placed.
 		public static void ResetCamera( ShowPlayer* p )
 		{
 			p->camera = p->placedCamera;
 		}
 
+		// Move the camera by the given distances.
 		public static void CameraMoveRelative( ShowPlayer* p, float x, float y, float z )
 		{
 			p->camera.x += x;
@@ -129,6 +142,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 			p->camera.z += z;
 		}
 
+		// Rotate the camera by the given angles.
 		public static void CameraRotateRelative( ShowPlayer* p, float rx, float ry, float rz )
 		{
 			p->camera.rx += rx;
@@ -136,6 +150,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 			p->camera.rz += rz;
 		}
 
+		// Create a keyboard that follows the keys the window system reports.
 		public static Keyboard* CreateKeyboard()
 		{
 			Keyboard* keyboard = (Keyboard*)Marshal.AllocHGlobal( sizeof( Keyboard ) );
@@ -144,6 +159,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 			return keyboard;
 		}
 
+		// Take the current state of the keys.
 		public static void PollKeyboard( Keyboard* keyboard )
 		{
 			for ( int i = 0; i < 11; i++ )
@@ -152,6 +168,7 @@ namespace MiveBex_Fireworks.PlayerEngine
 			}
 		}
 
+		// Whether the key was held when the keyboard was last polled.
 		public static bool IsKeyPressed( Keyboard* keyboard, LOCK_KEYS key )
 		{
 			return keyboard->polled[(int)key];
