@@ -317,36 +317,36 @@ namespace TestViewer
 		private unsafe void RefreshCurrentTime()
 		{
 			Int32 milliseconds = player->timeMS;
-			Int32 seconds = milliseconds / 1000;
-			Int32 frames = (milliseconds - seconds*1000) * 30 / 1000;
-			Int32 minutes = seconds % 60;
-			Int32 hours = (milliseconds / 60000) % 60;
-			String hrString;
+			Int32 totalSeconds = milliseconds / 1000;
+			Int32 frames = (milliseconds - totalSeconds*1000) * 30 / 1000;
+			Int32 seconds = totalSeconds % 60;
+			Int32 minutes = (milliseconds / 60000) % 60;
 			String minString;
 			String secString;
+			String frameString;
 
 			if ( !this.showClock ) 
 			{
 				frames = 0;
+				seconds = 0;
 				minutes = 0;
-				hours = 0;
 			}
 
 			if ( frames < 10 )
-				secString = "0" + Convert.ToString( frames );
+				frameString = "0" + Convert.ToString( frames );
 			else
-				secString = Convert.ToString( frames );
+				frameString = Convert.ToString( frames );
+			if ( seconds < 10 )
+				secString = "0" + Convert.ToString( seconds );
+			else
+				secString = Convert.ToString( seconds );
 			if ( minutes < 10 )
 				minString = "0" + Convert.ToString( minutes );
 			else
 				minString = Convert.ToString( minutes );
-			if ( hours < 10 )
-				hrString = "0" + Convert.ToString( hours );
-			else
-				hrString = Convert.ToString( hours );
 
-			this.ultraStatusBar1.Panels[7].Text = "Time: " + hrString + ":" + minString +
-				":" + secString;
+			this.ultraStatusBar1.Panels[7].Text = "Time: " + minString + ":" + secString +
+				":" + frameString;
 		}
 		private void RefreshStatusBar()
 		{
