@@ -106,16 +106,16 @@ namespace TestViewer
 
 		public TestViewerControl()
 		{
-			bool flag = false;
+			bool initialized = false;
 			try
 			{
 				this.InitializeComponent();
 				this.InitializeVariables();
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!initialized)
 				{
 					this.Dispose(true);
 				}
