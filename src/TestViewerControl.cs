@@ -615,7 +615,7 @@ namespace TestViewer
 	
 				// Find out the number of particles before the timer
 				// event typically creates a new particle.
-				man = ( *player ).particleManager;
+				man = player->particleManager;
 				count1 = MiveBex_Fireworks.ParticleEngine.Wrapper.GetSimpleCount( man ) + 
 						 MiveBex_Fireworks.ParticleEngine.Wrapper.GetComplexCount( man );
 	
